@@ -126,6 +126,20 @@ namespace yasmine_ea_addin
         }
 
         /// <summary>
+        /// The vertex with the given ID among this state's entry and exit points or, at any depth,
+        /// in its regions; null when there is none.
+        /// </summary>
+        public SM_vertex get_vertex(int _ID)
+        {
+            SM_vertex result = pseudostates.FirstOrDefault(p => p.get_ID() == _ID);
+            for (int i = 0; i < regions.Count && result == null; i++)
+            {
+                result = regions[i].get_vertex(_ID);
+            }
+            return result;
+        }
+
+        /// <summary>
         /// Slash-separated path of names from the root down to this state.
         /// </summary>
         public string get_uri()
@@ -144,7 +158,7 @@ namespace yasmine_ea_addin
         /// JSON is built by hand, so quotes or backslashes in the name or behaviors are written
         /// unescaped; only pseudostates and deferred events go through Json.NET.
         /// </summary>
-        public string serialize()
+        public virtual string serialize()
         {
             string result = "{\n";
 
@@ -178,7 +192,7 @@ namespace yasmine_ea_addin
         /// Appends "_1" again for every clash. For example, with "S" and "S_1" already taken, "S"
         /// becomes "S_1_1". The name that is finally returned is recorded in _names.
         /// </summary>
-        public string add_name(string _name, ref List<string> _names)
+        public static string add_name(string _name, ref List<string> _names)
         {
             string copy = _name;
 
