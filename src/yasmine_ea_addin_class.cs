@@ -418,9 +418,8 @@ and d.diagramID=" + _diagram_ID;
             // be unescaped first.
             transitions = transitions.Replace("&gt;",">");
             log+="Transition query results:\n" + transitions+"\n";
-            // One pass handles one <Row>; the loop ends when no "<_transition_name_" tag remains
-            // in the text.
-            while(transitions.IndexOf("<_transition_name_")>=0) 
+            // One pass handles one <Row>; the loop ends when no row remains in the text.
+            while(transitions.IndexOf("<Row>")>=0) 
             {
                 string start_tag = "<Row>";
                 string end_tag = "</Row>";
@@ -862,8 +861,8 @@ where r.Client in (select client from t_xref where description like '*@VALU={" +
                 if(result.IndexOf("<_FORK_NAME_>") >= 0)
                     f_name = result.Substring(result.IndexOf(f_name_start_tag) + f_name_start_tag.Length, result.IndexOf(f_name_end_tag) - result.IndexOf(f_name_start_tag)-f_name_start_tag.Length);
                 log +="fork_id: " + f_id + "\n";
-                // Type 0 marks a fork and type 1 a join when the pseudostate is created.
-                add_join_or_fork_to_region(f_id, f_name, 0);
+                // EA's pseudostate types are used: 7 marks a fork and 9 a join.
+                add_join_or_fork_to_region(f_id, f_name, 7);
                 // Each step moves past the name end tag, so every row must carry a name tag or the
                 // loop cannot move on.
                 result =  result.Substring(result.IndexOf(f_name_end_tag) + f_name_end_tag.Length, result.Length - result.IndexOf(f_name_end_tag) - f_name_end_tag.Length);
@@ -885,7 +884,7 @@ where r.Client in (select client from t_xref where description like '*@VALU={" +
                 if(result.IndexOf(j_name_start_tag) >= 0)
                     j_name = result.Substring(result.IndexOf(j_name_start_tag) + j_name_start_tag.Length, result.IndexOf(j_name_end_tag) - result.IndexOf(j_name_start_tag)-j_name_start_tag.Length);
  
-                add_join_or_fork_to_region(j_id, j_name, 1);
+                add_join_or_fork_to_region(j_id, j_name, 9);
                 result =  result.Substring(result.IndexOf(j_name_end_tag) + j_name_end_tag.Length, result.Length - result.IndexOf(j_name_end_tag) - j_name_end_tag.Length);
             }
         }
@@ -1006,9 +1005,9 @@ and object_id = " + _ID;
                             lca = temp_lca;
                             break;
                         }
-                        // If the current lca already contains the new region's owner, lca stays;
-                        // if the new region contains lca's owner, the new region becomes lca.
-                        if(lca.is_parent_of_vertex(temp_lca.get_parent().get_ID()))
+                        // If the current lca is the new region or already contains its owner, lca
+                        // stays; if the new region contains lca's owner, the new region becomes lca.
+                        if(lca == temp_lca || lca.is_parent_of_vertex(temp_lca.get_parent().get_ID()))
                             break;
                         else if(temp_lca.is_parent_of_vertex(lca.get_parent().get_ID()))
                         {
