@@ -24,7 +24,13 @@ static class Program
             bool enabled = false, isChecked = false;
             addin.EA_GetMenuState(repository, "MainMenu", header, item, ref enabled, ref isChecked);
             string name = item;
-            addins.DropDownItems.Add(new ToolStripMenuItem(item, null, (sender, e) => addin.EA_MenuClick(repository, "MainMenu", header, name)) { Enabled = enabled });
+            // As EA does, an exception from the add-in is reported and the host goes on.
+            EventHandler click = (sender, e) =>
+            {
+                try { addin.EA_MenuClick(repository, "MainMenu", header, name); }
+                catch (Exception x) { MessageBox.Show(x.Message, name); }
+            };
+            addins.DropDownItems.Add(new ToolStripMenuItem(item, null, click) { Enabled = enabled });
         }
         menu.Items.Add(addins);
         window.Controls.Add(menu);
