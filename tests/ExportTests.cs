@@ -37,7 +37,7 @@ public class ExportTests
     {
         string messages;
         JObject machine = Export("", out messages);
-        Assert.Equal("Traffic light was exported.\r\n".Replace("\r\n", System.Environment.NewLine), messages);
+        Assert.Equal("Traffic light was exported." + System.Environment.NewLine, messages);
 
         Assert.Equal(new[] { "a:1", "b:2", "c:3", "done:4" }, machine["events"].Select(e => e["name"] + ":" + e["ID"]));
         Assert.Equal("root", (string)machine["root"]["name"]);
