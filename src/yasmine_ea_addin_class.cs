@@ -126,7 +126,16 @@ namespace yasmine_ea_addin
             }
             // The log is written even when the export threw, so the error text above reaches the
             // file.
-            System.IO.File.WriteAllText("D:\\EA_export_log.txt", log);
+            // A log that cannot be written (no D: drive, say) is reported, and the export still
+            // finishes.
+            try
+            {
+                System.IO.File.WriteAllText("D:\\EA_export_log.txt", log);
+            }
+            catch(Exception x)
+            {
+                this.feedback.add_message("The log could not be written!\n" + x.Message);
+            }
             // The box is marked finished only when at least one file was exported; the cancel
             // paths mark it finished themselves.
             if(processMessage_!="")
@@ -302,7 +311,7 @@ namespace yasmine_ea_addin
                     }
                 }
             }
-            else
+            else if(belongs_to_diagram(_diagram_id, _element.ElementID) && belongs_to_uml_state_machine(_element.ElementID))
             {
                 add_vertex_to_region(_element, ref _region, _diagram_id);
             }
@@ -414,9 +423,9 @@ c.end_object_id in (select OBJECT_ID from t_diagramobjects o where o.diagram_ID=
 )
 and d.diagramID=" + _diagram_ID;
             string transitions = Repository_.SQLQuery(query);
-            // SQLQuery returns XML, so a "->" in a guard or behaviour arrives as "-&gt;" and must
-            // be unescaped first.
-            transitions = transitions.Replace("&gt;",">");
+            // SQLQuery returns XML, so a "->" in a guard or behaviour arrives as "-&gt;", and "<"
+            // and "&" as "&lt;" and "&amp;"; they are unescaped first, "&amp;" last.
+            transitions = transitions.Replace("&gt;",">").Replace("&lt;","<").Replace("&amp;","&");
             log+="Transition query results:\n" + transitions+"\n";
             // One pass handles one <Row>; the loop ends when no row remains in the text.
             while(transitions.IndexOf("<Row>")>=0) 
@@ -783,7 +792,7 @@ where r.Client in (select client from t_xref where description like '*@VALU={" +
                         for(short i = 0; i < _element.Elements.Count; i++)
                         {
                             EA.Element element = _element.Elements.GetAt(i);
-                            if(belongs_to_uml_state_machine(_element.ElementID))
+                            if(belongs_to_uml_state_machine(element.ElementID))
                             {
                                 add_vertex_to_region(element, ref r, _diagram_id);
                             }

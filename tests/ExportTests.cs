@@ -91,6 +91,46 @@ public class ExportTests
     }
 
     [Fact]
+    public void Less_than_and_ampersand_signs_in_guards_and_behaviors_are_unescaped()
+    {
+        string messages;
+        JObject machine = Export("UPDATE t_connector SET PDATA2 = 'this->broken && level < 3', PDATA3 = 'Logger::log(a<b)' WHERE Connector_ID = 103;", out messages);
+        Assert.Equal("repair | root/main_region/Decide -> root/main_region/Service | COMPLETION_EVENT | this->broken && level < 3 | Logger::log(a<b) | 0",
+            Describe_transition(machine["transitions"][3]));
+    }
+
+    [Fact]
+    public void Notes_and_classes_without_children_are_not_read_as_vertices()
+    {
+        string messages;
+        JObject machine = Export("INSERT INTO t_object VALUES (33, 'Note', 'Remark', 0, '{E0000000-0000-0000-0000-000000000033}', 2, 13),"
+            + "(34, 'Class', 'Lamp', 0, '{E0000000-0000-0000-0000-000000000034}', 2, 0);"
+            + "INSERT INTO t_diagramobjects VALUES (1, 33), (1, 34);", out messages);
+        JToken main = machine["root"]["regions"].Single();
+        Assert.Equal("main_region: Idle Running Service Done | Initial:initial Decide:choice", Describe(main));
+        Assert.Equal("region_Service: Check Repair | ", Describe(main["states"][2]["regions"].Single()));
+    }
+
+    [Fact]
+    public void A_log_that_cannot_be_written_is_reported_and_the_export_finishes()
+    {
+        // A folder in the log file's place makes the write fail.
+        const string log = "D:\\EA_export_log.txt";
+        File.Delete(log);
+        Directory.CreateDirectory(log);
+        try
+        {
+            string messages;
+            Export("", out messages);
+            Assert.StartsWith("Traffic light was exported." + System.Environment.NewLine + "The log could not be written!", messages);
+        }
+        finally
+        {
+            Directory.Delete(log);
+        }
+    }
+
+    [Fact]
     public void A_fork_goes_to_the_lowest_region_that_holds_all_its_states()
     {
         string messages;
