@@ -90,10 +90,10 @@ namespace yasmine_ea_addin
         {
             switch (ItemName)
             {
-                case menuExport    :  chooseDiagram x = new chooseDiagram(Repository, this, false); x.Show(); break;
-                case menuExportAs  :  chooseDiagram y = new chooseDiagram(Repository, this, true); y.Show(); break;
+                case menuExport    :  new chooseDiagram(Repository, this, false).Show(); break;
+                case menuExportAs  :  new chooseDiagram(Repository, this, true).Show(); break;
                 case menuHelp      :  System.Diagnostics.Process.Start("http://yasmine.obrefen.de/EA_plugin_help.html");break;
-                case menuAbout     :  About z = new About(); z.Show(); break;
+                case menuAbout     :  new About().Show(); break;
             }
         }
 
@@ -838,7 +838,7 @@ where r.Client in (select client from t_xref where description like '*@VALU={" +
                     {
                         log += "Found a state pseudostate.\n";
                         SM_pseudostate s_p = new SM_pseudostate(pseudostate_type, _element.Name, _region, _element.ElementID, ref this.sms_.names_);
-                        ((SM_composite_state)(_region.get_parent())).add_pseudostate(s_p, ref log);
+                        _region.get_parent().add_pseudostate(s_p, ref log);
                     }
                     else //transition pseudostate. Also fork and join are contained here.
                     {
