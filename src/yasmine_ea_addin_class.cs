@@ -706,7 +706,7 @@ where r.Client in (select client from t_xref where description like '*@VALU={" +
 /// Returns true if the element is of type state, pseudostate or state machine.
         private bool belongs_to_uml_state_machine(int _object_id)
         {
-            bool is_state_diagram = false;
+            bool is_state_machine_type = false;
             string query = "select Object_Type from t_object where Object_ID=" + _object_id;
             string result = Repository_.SQLQuery(query);
             // The XML result is searched for the exact tag text; State, StateNode and StateMachine
@@ -715,9 +715,9 @@ where r.Client in (select client from t_xref where description like '*@VALU={" +
                || result.IndexOf("<Object_Type>StateNode</Object_Type>") >= 0 
                || result.IndexOf("<Object_Type>StateMachine</Object_Type>") >= 0)
             {
-                is_state_diagram = true;
+                is_state_machine_type = true;
             }
-            return is_state_diagram;
+            return is_state_machine_type;
         } 
 
 /// Returns true, if the given object belongs to the diagram with the given diagram_id.
@@ -745,12 +745,12 @@ where r.Client in (select client from t_xref where description like '*@VALU={" +
             log +="Searching type for element with id " + _element_id + ": \n" + result + "\n";
             // 7 is the length of "<NType>". If the number does not parse, the user sees a message
             // and 0 is returned.
-            string temp = result.Substring(result.IndexOf("<NType>") + 7, result.Length-result.IndexOf("<NType>") - 7);
-            temp = temp.Substring(0, temp.IndexOf("</NType>"));
-            log +="Type of element with id " + _element_id + ": " + temp + "\n";
+            string ntype = result.Substring(result.IndexOf("<NType>") + 7, result.Length-result.IndexOf("<NType>") - 7);
+            ntype = ntype.Substring(0, ntype.IndexOf("</NType>"));
+            log +="Type of element with id " + _element_id + ": " + ntype + "\n";
             try
             {
-                type_id = Convert.ToInt32(temp);
+                type_id = Convert.ToInt32(ntype);
             } 
             catch (Exception ex)
             {
@@ -941,10 +941,10 @@ and object_id = " + _ID;
                 log+= "vertex id:" + o_id + "\n";
             }
             log+= "Searching region for join/fork with ID=" + _ID + ".\n";
-            SM_region temp = null;
+            SM_region lca_region = null;
             try
             {
-                temp = find_LCA_region_for_vertices(vertices);
+                lca_region = find_LCA_region_for_vertices(vertices);
             }
             catch(Exception x)
             {
@@ -952,11 +952,11 @@ and object_id = " + _ID;
             }
             // When no region is found, the fork or join is left out of the machine, and
             // transitions to it then get an empty end.
-            if(temp != null)
+            if(lca_region != null)
             {
-                log += "LCA region found for " + _name + ":" + temp.name +".\n";
-                SM_pseudostate state_p = new SM_pseudostate(_type_id, _name, temp, Convert.ToInt32(_ID), ref this.sms_.names_);
-                temp.add_pseudostate(state_p, Convert.ToInt32(_ID));
+                log += "LCA region found for " + _name + ":" + lca_region.name +".\n";
+                SM_pseudostate state_p = new SM_pseudostate(_type_id, _name, lca_region, Convert.ToInt32(_ID), ref this.sms_.names_);
+                lca_region.add_pseudostate(state_p, Convert.ToInt32(_ID));
             }
             log+= "___________________join/fork_____________\n";
         }
@@ -979,16 +979,16 @@ and object_id = " + _ID;
                 log += " " + _ids[i_] + "; ";
             }
             log += "\n";
-            SM_state temp=null;  
+            SM_state first_state=null;  
             int index = 0;
             // The first ID that resolves to a state becomes the reference; IDs before it that do
             // not resolve are skipped.
-            while(temp == null && index < _ids.Count)
+            while(first_state == null && index < _ids.Count)
             {
-                temp = this.sms_.get_state_with_ID(_ids[index++], ref log);
+                first_state = this.sms_.get_state_with_ID(_ids[index++], ref log);
             }
             // If no connected ID is a known state, the root's first region is used.
-            if(temp == null)
+            if(first_state == null)
             {
                 if(sms_.root.regions.Count > 0)
                     return sms_.root.regions[0];
@@ -996,7 +996,7 @@ and object_id = " + _ID;
                     return null;
             }
 
-            log += "First state in list: " + temp.get_name()+".\n";
+            log += "First state in list: " + first_state.get_name()+".\n";
             for(; index < _ids.Count; index++)
             {
                 SM_state s = this.sms_.get_state_with_ID(_ids[index], ref log);
@@ -1005,7 +1005,7 @@ and object_id = " + _ID;
                     log += "Other state in list: " + s.get_name()+".\n";
                     // The LCA of the reference state and each further state is merged into lca, so
                     // the result covers every connected state.
-                    SM_region temp_lca = temp.get_LCA_region(s);
+                    SM_region temp_lca = first_state.get_LCA_region(s);
                     log += "========LCA found: " + temp_lca.name + "\n";
                     while(temp_lca != null)
                     {
@@ -1091,7 +1091,7 @@ and object_id = " + _ID;
 
         private bool check_behavior_format(string _behavior)
         {
-            bool not_match = false;
+            bool good_format = false;
             // The patterns are not anchored, so a match anywhere in the text is enough.
             string regexp = @"[a-z0-9A-Z_]+[.][a-z0-9A-Z_]+";
             if(!System.Text.RegularExpressions.Regex.IsMatch(_behavior, regexp))
@@ -1110,21 +1110,21 @@ and object_id = " + _ID;
                             regexp = @"[!""$% &/ ()\[\]={}?´`~#-+\.,>|<:;*-]";
                             if(!System.Text.RegularExpressions.Regex.IsMatch(_behavior, regexp))
                             {
-                                not_match = true;
+                                good_format = true;
                             }
                         }
                         else
-                            not_match = true;
+                            good_format = true;
                     }
                     else
-                        not_match = true;
+                        good_format = true;
                 }
                 else
-                    not_match = true;
+                    good_format = true;
             }
             else
-                not_match = true;
-            return not_match;
+                good_format = true;
+            return good_format;
         }
 
         private void get_behaviors_of_simple_state(ref SM_simple_state _state)
@@ -1145,15 +1145,15 @@ and object_id = " + _ID;
             string result = "";
             // The type is "entry", "do" or "exit"; only the first matching operation name is used.
             string query = "select Name from t_operation where object_id = " + _element_ID.ToString() + " and type = '" + _behavior_type + "'";
-            string e_ = this.Repository_.SQLQuery(query);
+            string operations = this.Repository_.SQLQuery(query);
             log += "Get entry behavior for state with ID '" + _element_ID.ToString() + "' \n";
-            if(e_.IndexOf("<Name>") >= 0)
+            if(operations.IndexOf("<Name>") >= 0)
             {
                 try
                 { 
                     // 6 is the length of "<Name>". With no operation found, the behaviour stays
                     // "".
-                    result = e_.Substring(e_.IndexOf("<Name>") + 6, e_.Length - e_.IndexOf("<Name>") - 6);
+                    result = operations.Substring(operations.IndexOf("<Name>") + 6, operations.Length - operations.IndexOf("<Name>") - 6);
                     result = result.Substring(0, result.IndexOf("</Name>")); 
                     log += "Entry behavior for state with ID '" + _element_ID + "' is: '" + result + "'.\n";
                 }
