@@ -562,7 +562,7 @@ and d.diagramID=" + _diagram_ID;
                 }
                 t.kind = transition_kind;
                 log+="transition name: "+t.name+" | source: "+t.source+" | target: "+t.target+" | guard: "+t.guard+" | behavior: "+t.behavior+" | guid: " + guid +" | kind: "+transition_kind+"\n";
-                transitions = transitions.Substring(transitions.IndexOf("</Row>") + 3, transitions.Length-transitions.IndexOf("</Row>") - 3);
+                transitions = transitions.Substring(transitions.IndexOf(end_tag) + 3, transitions.Length-transitions.IndexOf(end_tag) - 3);
                 // The transition is added even when its source or target is "".
                 sms_.AddTransition(t);
             }
@@ -867,7 +867,7 @@ where r.Client in (select client from t_xref where description like '*@VALU={" +
             {
                 string f_id = result.Substring(result.IndexOf(f_id_start_tag) + f_id_start_tag.Length, result.IndexOf(f_id_end_tag) - result.IndexOf(f_id_start_tag)-f_id_start_tag.Length);
                 string f_name = "no_name_fork";
-                if(result.IndexOf("<_FORK_NAME_>") >= 0)
+                if(result.IndexOf(f_name_start_tag) >= 0)
                     f_name = result.Substring(result.IndexOf(f_name_start_tag) + f_name_start_tag.Length, result.IndexOf(f_name_end_tag) - result.IndexOf(f_name_start_tag)-f_name_start_tag.Length);
                 log +="fork_id: " + f_id + "\n";
                 // EA's pseudostate types are used: 7 marks a fork and 9 a join.
